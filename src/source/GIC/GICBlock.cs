@@ -5,6 +5,14 @@ using ChromatixFramework;
 namespace GIC
 {
     /// <summary>
+    /// Index of each view in the ViewInfo array that the module gives the framework
+    /// </summary>
+    public enum Views
+    {
+        GICView = 0
+    }
+
+    /// <summary>
     /// This class holds all module-specific information.  It is also forms the bridge between the
     /// module and the framework.
     /// </summary>
