@@ -117,6 +117,12 @@ namespace GIC.Tests
             Assert.False(model.CalculateNoiseProfileForImage());
             Assert.Equal(14, image.First.BPP);
 
+            image = Program.MakeChartImage(MakeChart(true), Width, Height, BayerPattern.Bayer_GRBG);
+            image.First.Macbeth = null;
+            model.SetImage(image);
+            Assert.False(model.CalculateNoiseProfileForImage());
+            Assert.Equal(14, image.First.BPP);
+
             model.SetImage(Program.MakeChartImage(Enumerable.Repeat((ushort)8000, Width * Height).ToArray(), Width, Height, BayerPattern.Bayer_RGGB));
             Assert.False(model.CalculateNoiseProfileForImage());
             Assert.Equal(32f, model.GICImageData.GetNoiseProfile()[32]);

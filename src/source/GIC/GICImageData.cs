@@ -75,6 +75,7 @@ namespace GIC
 
                     if (imagedataunit == null)
                     {
+                        m_Image.ConvertToBPP((ushort)old_Bpp);
                         return false;
                     }
 
@@ -83,6 +84,7 @@ namespace GIC
 
                     if (MacbethRectangle == null)
                     {
+                        m_Image.ConvertToBPP((ushort)old_Bpp);
                         return false;
                     }
 
