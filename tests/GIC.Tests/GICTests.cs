@@ -145,6 +145,17 @@ namespace GIC.Tests
                     Assert.Equal(0, deviation[p, c]);
                 }
             }
+
+            // the gray patches run past the last row, the first one from column 0
+            for (int p = 18; p < 24; p++)
+            {
+                image.First.Macbeth[p].Y = Height - 8;
+            }
+            image.First.Macbeth[18].X = 0;
+            Assert.True(GICModel.CalculateMeanAndStdDevWithWB(image, out mean, out deviation));
+            Assert.Equal(Level(18) >> 6, mean[18, 1]);
+            Assert.Equal(0, deviation[18, 1]);
+
             Assert.False(GICModel.CalculateMeanAndStdDevWithWB(null, out mean, out deviation));
             image.First.Macbeth = null;
             Assert.False(GICModel.CalculateMeanAndStdDevWithWB(image, out mean, out deviation));

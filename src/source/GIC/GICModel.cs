@@ -512,7 +512,7 @@ namespace GIC
                             {
                                 if (i < 0) i = 0;
                                 if (j < 0) j = 0;
-                                if (i * w + j <= imagedataunit.Ch0Data.Length)
+                                if (i * w + j < imagedataunit.Ch0Data.Length)
                                 {
                                     double value = imagedataunit.Ch0Data[i * w + j] >> depthConvert;
 

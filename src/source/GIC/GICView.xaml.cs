@@ -151,13 +151,13 @@ namespace GIC
 
 
                 for(int i=0;i<6;i++){
-                    varianceSqrtRi[i] =  (float)Math.Sqrt(variri[18+i,0]);
-                    varianceSqrtGi[i] = (float)(Math.Sqrt(variri[18 + i, 1]) + Math.Sqrt(variri[18 + i, 2])) / 2;
-                    varianceSqrtBi[i] = (float)Math.Sqrt(variri[18 + i, 3]);
+                    varianceSqrtRi[i] =  (float)variri[18+i,0];
+                    varianceSqrtGi[i] = (float)(variri[18 + i, 1] + variri[18 + i, 2]) / 2;
+                    varianceSqrtBi[i] = (float)variri[18 + i, 3];
 
-                    varianceSqrtR[i] = (float)Math.Sqrt(variance[18 + i, 0]);
-                    varianceSqrtG[i] = (float)(Math.Sqrt(variance[18 + i, 1]) + Math.Sqrt(variance[18 + i, 2])) / 2;
-                    varianceSqrtB[i] = (float)Math.Sqrt(variance[18 + i, 3]);
+                    varianceSqrtR[i] = (float)variance[18 + i, 0];
+                    varianceSqrtG[i] = (float)(variance[18 + i, 1] + variance[18 + i, 2]) / 2;
+                    varianceSqrtB[i] = (float)variance[18 + i, 3];
                 
                 
                 }
