@@ -30,7 +30,6 @@ namespace GIC
             string displayName = "GIC";
             string description = "Green Imbalance Correction";
             ChromatixModel model = new GICModel();
-            string songName = "GIC";
             string symbol = "GIC";
             ViewType viewType = ViewType.ParameterEditor;
             string uri = "GIC";
