@@ -103,14 +103,14 @@ namespace GIC
 
         #endregion
 
-        public static bool CalculateMeanAndStdDevWithWB(ChromatixCommon.ChromatixImage image, out double[,] mean, out double[,] variance)
+        public static bool CalculateMeanAndStdDevWithWB(ChromatixCommon.ChromatixImage image, out double[,] mean, out double[,] stdDev)
         {
             int numColors = 4;
             int numPatches = 24;
             int numPatchPerColor = numPatches / numColors;
 
             mean = new double[numPatches, numColors];
-            variance = new double[numPatches, numColors];
+            stdDev = new double[numPatches, numColors];
 
             try
             {
@@ -616,10 +616,10 @@ namespace GIC
                         mean[patchindex * numPatchPerColor + colorrun, 3] = tempbavg;
 
 
-                        variance[patchindex * numPatchPerColor + colorrun, 0] = Math.Sqrt(sumR / (pixR - 1));
-                        variance[patchindex * numPatchPerColor + colorrun, 1] = Math.Sqrt(sumGr / (pixGr - 1));
-                        variance[patchindex * numPatchPerColor + colorrun, 2] = Math.Sqrt(sumGb / (pixGb - 1));
-                        variance[patchindex * numPatchPerColor + colorrun, 3] = Math.Sqrt(sumB / (pixB - 1));
+                        stdDev[patchindex * numPatchPerColor + colorrun, 0] = Math.Sqrt(sumR / (pixR - 1));
+                        stdDev[patchindex * numPatchPerColor + colorrun, 1] = Math.Sqrt(sumGr / (pixGr - 1));
+                        stdDev[patchindex * numPatchPerColor + colorrun, 2] = Math.Sqrt(sumGb / (pixGb - 1));
+                        stdDev[patchindex * numPatchPerColor + colorrun, 3] = Math.Sqrt(sumB / (pixB - 1));
 
                     }
                 }

@@ -134,12 +134,12 @@ namespace GIC
                     return;
                 }
 
-                double[,] meanri;
-                double[,] variri;
-                GICModel.CalculateMeanAndStdDevWithWB(m_model.GICImageData.Image, out meanri, out variri);
-                double[,] mean;
-                double[,] variance;
-                GICModel.CalculateMeanAndStdDevWithWB(outputImage, out mean, out variance);
+                double[,] meanInput;
+                double[,] stdDevInput;
+                GICModel.CalculateMeanAndStdDevWithWB(m_model.GICImageData.Image, out meanInput, out stdDevInput);
+                double[,] meanOutput;
+                double[,] stdDevOutput;
+                GICModel.CalculateMeanAndStdDevWithWB(outputImage, out meanOutput, out stdDevOutput);
 
                 float[] varianceSqrtRi = new float[6];
                 float[] varianceSqrtGi = new float[6];
@@ -151,13 +151,13 @@ namespace GIC
 
 
                 for(int i=0;i<6;i++){
-                    varianceSqrtRi[i] =  (float)variri[18+i,0];
-                    varianceSqrtGi[i] = (float)(variri[18 + i, 1] + variri[18 + i, 2]) / 2;
-                    varianceSqrtBi[i] = (float)variri[18 + i, 3];
+                    varianceSqrtRi[i] =  (float)stdDevInput[18+i,0];
+                    varianceSqrtGi[i] = (float)(stdDevInput[18 + i, 1] + stdDevInput[18 + i, 2]) / 2;
+                    varianceSqrtBi[i] = (float)stdDevInput[18 + i, 3];
 
-                    varianceSqrtR[i] = (float)variance[18 + i, 0];
-                    varianceSqrtG[i] = (float)(variance[18 + i, 1] + variance[18 + i, 2]) / 2;
-                    varianceSqrtB[i] = (float)variance[18 + i, 3];
+                    varianceSqrtR[i] = (float)stdDevOutput[18 + i, 0];
+                    varianceSqrtG[i] = (float)(stdDevOutput[18 + i, 1] + stdDevOutput[18 + i, 2]) / 2;
+                    varianceSqrtB[i] = (float)stdDevOutput[18 + i, 3];
                 
                 
                 }
