@@ -170,11 +170,11 @@ namespace GIC
                 xBotRight[3] = (int)MacbethRectangle[23].X;
                 yBotRight[3] = (int)MacbethRectangle[23].Y;
 
-                int stepX = (xBotRight[patch / 6] - xTopLeft[patch / 6]) / (6 - 1);
-                int stepY = (yBotRight[patch / 6] - yTopLeft[patch / 6]) / (6 - 1);
+                int stepX = (xBotRight[patch / numPatchPerColor] - xTopLeft[patch / numPatchPerColor]) / (numPatchPerColor - 1);
+                int stepY = (yBotRight[patch / numPatchPerColor] - yTopLeft[patch / numPatchPerColor]) / (numPatchPerColor - 1);
 
-                int x = (xTopLeft[patch / 6] + stepX * (patch % 6));
-                int y = (yTopLeft[patch / 6] + stepY * (patch % 6));
+                int x = (xTopLeft[patch / numPatchPerColor] + stepX * (patch % numPatchPerColor));
+                int y = (yTopLeft[patch / numPatchPerColor] + stepY * (patch % numPatchPerColor));
 
                 double ravg = 0.0;
                 double bavg = 0.0;
@@ -354,8 +354,8 @@ namespace GIC
 
                 for (int patchindex = 0; patchindex < numColors; ++patchindex)
                 {
-                    stepX = (xBotRight[patchindex] - xTopLeft[patchindex]) / (6 - 1);
-                    stepY = (yBotRight[patchindex] - yTopLeft[patchindex]) / (6 - 1);
+                    stepX = (xBotRight[patchindex] - xTopLeft[patchindex]) / (numPatchPerColor - 1);
+                    stepY = (yBotRight[patchindex] - yTopLeft[patchindex]) / (numPatchPerColor - 1);
 
                     for (int colorrun = 0; colorrun < numPatchPerColor; ++colorrun)
                     {
