@@ -35,8 +35,7 @@ namespace GIC
         {
             m_model = Model as GICModel;
             m_model.Init();
-            System.Windows.GridLength g = new GridLength(0);
-            Column2.Width = g;
+            Column2.Width = new GridLength(0);
 
             if (m_model.CoreParameter != null)
             {
